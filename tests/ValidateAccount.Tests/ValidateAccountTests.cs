@@ -62,7 +62,7 @@ namespace ValidateAccount.Tests
 		public void SecuritySupportValidatesCredentialsAndAdministrators()
 		{
 			Environment.SetEnvironmentVariable("ADVAPI32_ACCOUNTS", WriteAccounts());
-			Assert.True(SecuritySupport.ValidateCredentials("SYSTEM", "NT AUTHORITY", "secret"));
+			Assert.True(SecuritySupport.ValidateCredentials("NETWORK SERVICE", "NT AUTHORITY", "secret"));
 			Assert.True(SecuritySupport.ValidateCredentials("SYSTEM", "NT AUTHORITY", "secret", SecuritySupport.LogonType.LOGON32_LOGON_SERVICE));
 			Assert.False(SecuritySupport.ValidateCredentials("NETWORK SERVICE", "NT AUTHORITY", "secret", SecuritySupport.LogonType.LOGON32_LOGON_SERVICE));
 			Assert.False(SecuritySupport.ValidateCredentials("SYSTEM", "NT AUTHORITY", "Secret"));
