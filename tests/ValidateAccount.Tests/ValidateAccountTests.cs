@@ -22,6 +22,8 @@ namespace ValidateAccount.Tests
 			"NT AUTHORITY:SYSTEM:secret:0:3,5\n" +
 			"NT AUTHORITY:NETWORK SERVICE:secret:0:3\n" +
 			"NT AUTHORITY:LOCAL SERVICE:secret:65534:3,5\n";
+		private static readonly ResourceManager Validation = new ResourceManager("ValidateAccount.Resources.Validation", typeof(SecuritySupport).Assembly);
+		private static readonly string AccountsPath = WriteAccounts();
 		private static readonly Regex MessageBoxShow = new Regex(@"MessageBox:Show \(.*?\)\(\[STRING:0x[0-9a-f]+:(.*?)\], \[STRING:0x[0-9a-f]+:(.*?)\], 0, (\d+)\)", RegexOptions.Singleline);
 		#endregion
 
@@ -61,7 +63,7 @@ namespace ValidateAccount.Tests
 		[Fact]
 		public void SecuritySupportValidatesCredentialsAndAdministrators()
 		{
-			Environment.SetEnvironmentVariable("ADVAPI32_ACCOUNTS", WriteAccounts());
+			Environment.SetEnvironmentVariable("ADVAPI32_ACCOUNTS", AccountsPath);
 			Assert.True(SecuritySupport.ValidateCredentials("NETWORK SERVICE", "NT AUTHORITY", "secret"));
 			Assert.True(SecuritySupport.ValidateCredentials("SYSTEM", "NT AUTHORITY", "secret", SecuritySupport.LogonType.LOGON32_LOGON_SERVICE));
 			Assert.False(SecuritySupport.ValidateCredentials("NETWORK SERVICE", "NT AUTHORITY", "secret", SecuritySupport.LogonType.LOGON32_LOGON_SERVICE));
@@ -78,7 +80,7 @@ namespace ValidateAccount.Tests
 
 		private static string Text(string name, params object[] args)
 		{
-			return String.Format(new ResourceManager("ValidateAccount.Resources.Validation", typeof(SecuritySupport).Assembly).GetString(name), args);
+			return String.Format(Validation.GetString(name), args);
 		}
 
 		private static string Lines(params string[] names)
@@ -105,7 +107,7 @@ namespace ValidateAccount.Tests
 			ProcessStartInfo startInfo = new ProcessStartInfo("mono", "--trace=M:System.Windows.Forms.MessageBox:Show \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValidateAccount.exe") + "\" \"" + String.Join("\" \"", args) + "\"");
 			startInfo.UseShellExecute = false;
 			startInfo.RedirectStandardOutput = true;
-			startInfo.EnvironmentVariables["ADVAPI32_ACCOUNTS"] = WriteAccounts();
+			startInfo.EnvironmentVariables["ADVAPI32_ACCOUNTS"] = AccountsPath;
 			using (Process process = Process.Start(startInfo))
 			{
 				try
@@ -121,7 +123,7 @@ namespace ValidateAccount.Tests
 					});
 					Assert.True(shown.Wait(TimeSpan.FromSeconds(60)) && shown.Result.Success, "no message box was shown");
 					Assert.Equal(Text("ApplicationTitleSummary", typeof(SecuritySupport).Assembly.GetName().Version), shown.Result.Groups[2].Value);
-					return Tuple.Create(shown.Result.Groups[1].Value.Replace("\r", ""), int.Parse(shown.Result.Groups[3].Value));
+					return Tuple.Create(shown.Result.Groups[1].Value, int.Parse(shown.Result.Groups[3].Value));
 				}
 				finally
 				{
