@@ -157,11 +157,13 @@ namespace ValidateAccount
 				}
 
 				//user login was successful, check administrator membership using valid login token
-				WindowsIdentity windowsIdentity = new WindowsIdentity(securityHandle);
-				WindowsPrincipal windowsPrincipal = new WindowsPrincipal(windowsIdentity);
-				// The identity is built while the token is still open; the finally block closes it
-				// afterward.
-				return (windowsPrincipal.IsInRole(WindowsBuiltInRole.Administrator));
+				using (WindowsIdentity windowsIdentity = new WindowsIdentity(securityHandle))
+				{
+					WindowsPrincipal windowsPrincipal = new WindowsPrincipal(windowsIdentity);
+					// The identity is built while the token is still open and disposed of with its
+					// own copy of the token; the finally block closes the original afterward.
+					return (windowsPrincipal.IsInRole(WindowsBuiltInRole.Administrator));
+				}
 			}
 			catch (System.Exception ex)
 			{
