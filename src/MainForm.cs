@@ -153,7 +153,7 @@ namespace ValidateAccount
 				NTAccount ntAccount = new NTAccount(accountName);
 				// Translate throws when the name cannot be mapped; the SID is unused, only the
 				// lookup's success matters.
-				SecurityIdentifier securityIdentifier = (SecurityIdentifier)ntAccount.Translate(typeof(SecurityIdentifier));
+				ntAccount.Translate(typeof(SecurityIdentifier));
 			}
 			catch (Exception ex)
 			{
