@@ -131,7 +131,7 @@ namespace ValidateAccount
 				}
 
 				//show success to the user
-				MessageBox.Show(Convert.ToString(validationMessage), ApplicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				MessageBox.Show(validationMessage.ToString(), ApplicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			}
 			catch (Exception ex)
 			{
